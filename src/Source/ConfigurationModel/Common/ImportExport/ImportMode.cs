@@ -1,0 +1,8 @@
+namespace MELSALIO.FXM.ConfigurationModel.Common
+{
+    public enum ImportMode
+    {
+        Automatic,
+        Manual
+    }
+}
