@@ -222,12 +222,12 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.Securit
                 return true;
             }
 
-            if ((from IParameter parameter in _authedAddressGroupWorkingCopy.ParameterAccess.AllParameters select parameter as AuthedAddressOfflineParameter into authedAddrParam from IParameter parameter2 in _authedAddressGroupWorkingCopy.ParameterAccess.AllParameters select parameter2 as AuthedAddressOfflineParameter into authedAddrParam2 where authedAddrParam.Id != authedAddrParam2.Id && authedAddrParam.IpAddress == authedAddrParam2.IpAddress where authedAddrParam2 != null select authedAddrParam2).Any())
+            if ((from IParameter parameter in _authedAddressGroupWorkingCopy.ParameterAccess.AllParameters select parameter as AuthedAddressOfflineParameter into authedAddrParam from IParameter parameter2 in _authedAddressGroupWorkingCopy.ParameterAccess.AllParameters let authedAddrParam2 = parameter2 as AuthedAddressOfflineParameter where authedAddrParam.Id != authedAddrParam2.Id && authedAddrParam.IpAddress == authedAddrParam2.IpAddress where authedAddrParam2 != null select authedAddrParam2).Any())
             {
                 return true;
             }
 
-            if ((from IParameter parameter in _authedAddressGroupWorkingCopy.ParameterAccess.AllParameters select parameter as AuthedAddressOfflineParameter into authedAddrParam from IParameter parameter2 in _authedAddressGroupWorkingCopy.ParameterAccess.AllParameters select parameter2 as AuthedAddressOfflineParameter into authedAddrParam2 where authedAddrParam.Id != authedAddrParam2.Id && authedAddrParam.Subnet && authedAddrParam2.Subnet && authedAddrParam.SubnetMask.Equals(authedAddrParam2.SubnetMask) && System.Net.IPAddress.Parse(authedAddrParam.IpAddress).IsInSameSubnet(System.Net.IPAddress.Parse(authedAddrParam2.IpAddress), System.Net.IPAddress.Parse(authedAddrParam.SubnetMask)) where authedAddrParam2 != null select authedAddrParam2).Any())
+            if ((from IParameter parameter in _authedAddressGroupWorkingCopy.ParameterAccess.AllParameters select parameter as AuthedAddressOfflineParameter into authedAddrParam from IParameter parameter2 in _authedAddressGroupWorkingCopy.ParameterAccess.AllParameters let authedAddrParam2 = parameter2 as AuthedAddressOfflineParameter where authedAddrParam.Id != authedAddrParam2.Id && authedAddrParam.Subnet && authedAddrParam2.Subnet && authedAddrParam.SubnetMask.Equals(authedAddrParam2.SubnetMask) && System.Net.IPAddress.Parse(authedAddrParam.IpAddress).IsInSameSubnet(System.Net.IPAddress.Parse(authedAddrParam2.IpAddress), System.Net.IPAddress.Parse(authedAddrParam.SubnetMask)) where authedAddrParam2 != null select authedAddrParam2).Any())
             {
                 return true;
             }

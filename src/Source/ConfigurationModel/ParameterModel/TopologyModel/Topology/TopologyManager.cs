@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using MmSoftware.dtmMANAGER3Library.Globalization;
 using MELSALIO.FXM.ConfigurationModel.ParameterModel.TopologyModel.SlaveDevice;
 using MELSALIO.FXM.Interfaces.DataTypes;
 using MELSALIO.FXM.VariableEditor.DataModel;

@@ -11,7 +11,7 @@ using MELSALIO.FXM.ConfigurationModel.ParameterModel.SpecificSettings;
 using MELSALIO.FXM.Interfaces.DataTypes;
 using MELSALIO.FXM.Exceptions;
 using MELSALIO.FXM.UtilityLib;
-using SettingFileAccess;
+using static MELSALIO.FXM.ConfigurationModel.SettingFileAccess;
 
 namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.TopologyModel.SlaveDevice
 {

@@ -1,0 +1,6 @@
+namespace MELSALIO.FXM.ConfigurationModel.Utilities
+{
+    public class UserRoleProvider
+    {
+    }
+}

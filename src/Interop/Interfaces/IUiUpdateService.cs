@@ -1,0 +1,6 @@
+namespace MELSALIO.FXM.Interop.Interfaces
+{
+    public interface IUiUpdateService
+    {
+    }
+}
