@@ -187,6 +187,20 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel
             return WorkingCopy;
         }
 
+        /// <summary>
+        /// Adds a switch parameter: entries 0 disabled and 1 enabled, default 0
+        /// </summary>
+        protected IParameter AddSwitchParameter(string parameterId, ResourceToken label)
+        {
+            var entries = new List<EnumerationEntry>
+            {
+                new EnumerationEntry(0, T("CONFIG_DISABLED")),
+                new EnumerationEntry(1, T("CONFIG_ENABLED"))
+            };
+            AddEnumParameter(parameterId, label, entries, entries[0], T("UNIT_EMPTY"), true);
+            return GetParameter(parameterId);
+        }
+
         #endregion Methods
 
         #region IPersistable Methods and Properties

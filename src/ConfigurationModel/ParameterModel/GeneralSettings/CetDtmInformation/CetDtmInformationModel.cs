@@ -1,4 +1,5 @@
 using System.IO;
+using MELSALIO.FXM.ConfigurationModel.Common;
 using MmSoftware.DtmManager.Globalization;
 using MELSALIO.FXM.Interfaces;
 using MELSALIO.FXM.Interfaces.DataTypes;
@@ -55,6 +56,16 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.CetDtmI
             var ctdInformationMemoryStream = new MemoryStream(ctdInformationData);
 
             LoadAllParameters(ctdInformationMemoryStream);
+        }
+
+        public override void Initialize()
+        {
+            AddStringParameter(Constants.DtmTag, T("CONFIG_DTM_TAG"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.DtmSystemTag, T("CONFIG_DTM_SYSTEM_TAG"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.DtmDescriptor, T("CONFIG_DTM_DESCRIPTOR"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.DtmProtocol, T("CONFIG_DTM_PROTOCOL"), "", T("UNIT_EMPTY"), true);
+
+            base.Initialize();
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using MELSALIO.FXM.ConfigurationModel.Common;
 using MELSALIO.FXM.Interfaces.DataTypes;
 
 namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.IpDhcpSettings
@@ -33,6 +34,17 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.IpDhcpS
             persistenceStream.Read(data, 0, data.Length);
             var stream = new MemoryStream(data);
             LoadAllParameters(stream);
+        }
+
+        public override void Initialize()
+        {
+            AddStringParameter(Constants.ParameterIpAddress, T("CONFIG_IP_ADDRESS"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.ParameterSubnetMask, T("CONFIG_SUBNET_MASK"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.ParameterDefaultGateway, T("CONFIG_DEFAULT_GATEWAY"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.ParameterDeviceName, T("CONFIG_DEVICE_NAME"), "", T("UNIT_EMPTY"), true);
+            AddSwitchParameter(Constants.ParameterDhcpEnabled, T("CONFIG_DHCP_ENABLED"));
+
+            base.Initialize();
         }
     }
 }

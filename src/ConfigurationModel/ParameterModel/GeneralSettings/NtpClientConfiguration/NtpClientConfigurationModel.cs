@@ -1,4 +1,5 @@
 using System.IO;
+using MELSALIO.FXM.ConfigurationModel.Common;
 using MELSALIO.FXM.Interfaces.DataTypes;
 
 namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.NtpClientConfiguration
@@ -33,6 +34,16 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.NtpClie
             persistenceStream.Read(data, 0, data.Length);
             var stream = new MemoryStream(data);
             LoadAllParameters(stream);
+        }
+
+        public override void Initialize()
+        {
+            AddSwitchParameter(Constants.NtpSetting, T("CONFIG_NTP_SETTING"));
+            AddStringParameter(Constants.PrimaryNtpSvrIpAddress, T("CONFIG_NTP_PRIMARY_SERVER"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.SecondaryNtpSvrIpAddress, T("CONFIG_NTP_SECONDARY_SERVER"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.PollingPeriod, T("CONFIG_NTP_POLLING_PERIOD"), "", T("UNIT_EMPTY"), true);
+
+            base.Initialize();
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using MELSALIO.FXM.ConfigurationModel.Common;
 using MELSALIO.FXM.Interfaces.DataTypes;
 
 namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.PrmExtendParameters
@@ -34,6 +35,15 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.PrmExte
             var stream = new MemoryStream(data);
 
             LoadAllParameters(stream);
+        }
+
+        public override void Initialize()
+        {
+            AddStringParameter(PrmParameterConstants.AssemblyIoSignature, T("CONFIG_ASSEMBLY_IO_SIGNATURE"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(PrmParameterConstants.CcotfCounter, T("CONFIG_CCOTF_COUNTER"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(PrmParameterConstants.BaudRate, T("CONFIG_BAUD_RATE"), "", T("UNIT_EMPTY"), true);
+
+            base.Initialize();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using MELSALIO.FXM.ConfigurationModel.Common;
 using MmSoftware.DtmManager.Parameter;
 using MmSoftware.DtmManager.Parameter.Groups;
 using MmSoftware.DtmManager.Parameter.SEFXMParameters;
@@ -150,6 +151,11 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.Securit
 
         public override void Initialize()
         {
+            foreach (var parameterId in new[] { Constants.Ftp, Constants.Snmp, Constants.Http, Constants.Ntp, Constants.Eip, Constants.AccessControl })
+            {
+                _generalGroupWorkingCopy.AddParameter(AddSwitchParameter(parameterId, T("CONFIG_SECURITY_" + parameterId.ToUpperInvariant())), true);
+            }
+
             base.Initialize();
 
             _generalGroupWorkingCopy.CommitChanges();

@@ -7,6 +7,7 @@ using MmSoftware.DtmManager.Parameter.Groups;
 using MmSoftware.DtmManager.Parameter.Rules;
 using MmSoftware.DtmManager.Parameter.Types;
 using MmSoftware.DtmManager.Utilities;
+using MELSALIO.FXM.ConfigurationModel.Common;
 using MELSALIO.FXM.ConfigurationModel.ParameterModel.PersistenceModel;
 using MELSALIO.FXM.Interfaces.DataTypes;
 using MELSALIO.FXM.UtilityLib;
@@ -175,6 +176,33 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.Etherne
         public void ApplyDefaultValue()
         {
             ApplyDefaultValues();
+        }
+
+        public override void Initialize()
+        {
+            var mastGroup = CreateGroup(CetControlParameterConstants.GroupTask, T("CONFIG_TASK_GROUP")).GroupAccess.CreateGroup("MAST");
+            mastGroup.Label = new ResourceToken("MAST");
+            AddStringParameter(CetControlParameterConstants.PeriodTime + mastGroup.Id, T("CONFIG_TASK_PERIOD"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(CetControlParameterConstants.WatchDog + mastGroup.Id, T("CONFIG_TASK_WATCHDOG"), "", T("UNIT_EMPTY"), true);
+            mastGroup.AddParameter(GetParameter(CetControlParameterConstants.PeriodTime + mastGroup.Id), true);
+            mastGroup.AddParameter(GetParameter(CetControlParameterConstants.WatchDog + mastGroup.Id), true);
+            mastGroup.AddParameter(AddSwitchParameter(CetControlParameterConstants.TaskMode + mastGroup.Id, T("CONFIG_TASK_MODE")), true);
+
+            var taskEntries = new List<EnumerationEntry> { new EnumerationEntry(0, mastGroup.Label) { Tag = mastGroup.Id } };
+            AddEnumParameter(CetControlParameterConstants.ParameterTask, T("CONFIG_TASK"), taskEntries, taskEntries[0], T("UNIT_EMPTY"), true);
+
+            foreach (var parameterId in new[] { CetControlParameterConstants.StartingMode, PrmParameterConstants.FallbackStrategy, Constants.BridgePriority,
+                                                Constants.PriorityForInOut, Constants.RedundantOwner, Constants.MasterMode, Constants.ConnectionSignature })
+            {
+                AddStringParameter(parameterId, T("CONFIG_" + parameterId.ToUpperInvariant()), "", T("UNIT_EMPTY"), true);
+            }
+
+            foreach (var parameterId in new[] { Constants.RstpEnabled, Constants.QosEnable, Constants.PrpEnabled, Constants.CcotfEnabled })
+            {
+                AddSwitchParameter(parameterId, T("CONFIG_" + parameterId.ToUpperInvariant()));
+            }
+
+            base.Initialize();
         }
     }
 }

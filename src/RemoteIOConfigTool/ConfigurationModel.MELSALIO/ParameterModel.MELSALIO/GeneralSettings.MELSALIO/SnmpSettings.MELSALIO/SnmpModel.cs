@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MELSALIO.FXM.ConfigurationModel.Common;
 using MmSoftware.DtmManager.Parameter;
 using MmSoftware.DtmManager.Parameter.SEFXMParameters;
 using MmSoftware.DtmManager.Parameter.Types;
@@ -187,5 +188,20 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.SnmpSet
                 ParameterProvider.Instance.SetValue(ref lclParameter, value);
             }
         } 
+
+        public override void Initialize()
+        {
+            AddStringParameter(Constants.IpAddressManager1, T("CONFIG_SNMP_IP_ADDRESS_MANAGER1"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.IpAddressManager2, T("CONFIG_SNMP_IP_ADDRESS_MANAGER2"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.Location, T("CONFIG_SNMP_LOCATION"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.Contact, T("CONFIG_SNMP_CONTACT"), "", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.CommunitySetNew, T("CONFIG_SNMP_COMMUNITY_SET"), "public", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.CommunityGetNew, T("CONFIG_SNMP_COMMUNITY_GET"), "public", T("UNIT_EMPTY"), true);
+            AddStringParameter(Constants.CommunityTrapNew, T("CONFIG_SNMP_COMMUNITY_TRAP"), "alert", T("UNIT_EMPTY"), true);
+            AddSwitchParameter(Constants.EnableSnmpManager, T("CONFIG_SNMP_ENABLE_MANAGER"));
+            AddSwitchParameter(Constants.EnableAuthFailureTrap, T("CONFIG_SNMP_ENABLE_AUTH_FAILURE_TRAP"));
+
+            base.Initialize();
+        }
     }
 }
