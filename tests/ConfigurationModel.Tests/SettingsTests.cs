@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using MELSALIO.FXM.ConfigurationModel.Common;
+using MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.SnmpSettings;
 using MELSALIO.FXM.Interfaces.DataTypes;
 using MmSoftware.DtmManager.Globalization;
 using MmSoftware.DtmManager.Parameter.Groups;
@@ -59,10 +59,13 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
         public void Snmp_LoadsVersion1Communities_AndTakesValueAndCaptionOfAnEditableEnumeration()
         {
             var snmp = NewModel().EipNetworkSettings.GetSnmpModel();
+            var version1 = new SnmpModel().DefaultParameterGroup;
+            AddCommunity(version1, nameof(EnumerationOfflineParameter), Constants.CommunitySet, 0);
+            AddCommunity(version1, nameof(EnumerationOfflineParameter), Constants.CommunityGet, 1);
+            AddCommunity(version1, nameof(EditableEnumerationOfflineParameter), Constants.CommunityTrap, 3);
+            version1.CommitChanges();
             var records = new MemoryStream();
-            WriteRecord(records, Committed(new EnumerationOfflineParameter(Constants.CommunitySet), 0));
-            WriteRecord(records, Committed(new EnumerationOfflineParameter(Constants.CommunityGet), 1));
-            WriteRecord(records, Committed(new EditableEnumerationOfflineParameter(Constants.CommunityTrap), 3));
+            version1.Save(records);
             var data = new PersistenceStream();
             data.WriteHeaderInformation(new PersistenceMetaInformation(MetaInformationId.Snmp, 1));
             data.WriteDataLength((int)records.Length);
@@ -118,25 +121,13 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
         }
 
         /// <summary>
-        /// A version 1 community enumeration as it was saved: its value, and the caption of its last entry.
+        /// A version 1 community enumeration: its value, and the caption of its last entry.
         /// </summary>
-        private static EnumerationOfflineParameter Committed(EnumerationOfflineParameter parameter, int value)
+        private static void AddCommunity(IParameterGroupWorkingCopy group, string typeName, string parameterId, int value)
         {
+            var parameter = (EnumerationOfflineParameter)group.ParameterAccess.AddParameter(parameterId, typeName);
             parameter.Entries = new List<EnumerationEntry> { new EnumerationEntry(value, new ResourceToken("operators")) };
             parameter.SetValue(value);
-            parameter.CommitChanges();
-            return parameter;
-        }
-
-        private static void WriteRecord(Stream stream, EnumerationOfflineParameter parameter)
-        {
-            var writer = new BinaryWriter(stream);
-            var id = Encoding.Unicode.GetBytes(parameter.Id);
-            var data = parameter.Serialize();
-            writer.Write(id.Length);
-            writer.Write(id);
-            writer.Write(data.Length);
-            writer.Write(data);
         }
     }
 }
