@@ -113,10 +113,5 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
             new CanHeadBusAndSlavesConfiguration().Save(withoutEndTag);
             Assert.Throws<FxmException>(() => NewModel().Load(Compress(withoutEndTag.ToArray())));
         }
-
-        private static object Value(BaseViewModel model, string parameterId)
-        {
-            return ParameterProvider.Instance.GetValue(model.GetWorkingCopy().ParameterAccess, parameterId);
-        }
     }
 }

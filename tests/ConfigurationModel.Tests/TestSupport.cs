@@ -6,6 +6,7 @@ using MELSALIO.FXM.ConfigurationModel.ParameterModel.TopologyModel.SlaveDevice;
 using MELSALIO.FXM.Interfaces.DataTypes;
 using MELSALIO.FXM.Interfaces.Interfaces;
 using MELSALIO.FXM.VariableEditor.DataModel;
+using MmSoftware.DtmManager.Parameter.Types;
 using Xunit;
 
 // The settings reader is one static link, so tests that initialize a model run one after another.
@@ -38,6 +39,14 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
         {
             var stream = new PersistenceStream(data);
             target.Load(stream, stream.ReadPersistenceHeader());
+        }
+
+        /// <summary>
+        /// The working value of the model's parameter, as the views read it
+        /// </summary>
+        public static object Value(BaseViewModel model, string parameterId)
+        {
+            return ParameterProvider.Instance.GetValue(model.GetWorkingCopy().ParameterAccess, parameterId);
         }
 
         /// <summary>

@@ -12,11 +12,6 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
 {
     public class TopologyTests
     {
-        private static string Value(IoModel ioModel, string parameterPrefix)
-        {
-            return (string)ParameterProvider.Instance.GetValue(ioModel.GetWorkingCopy().ParameterAccess, parameterPrefix + ioModel.Id);
-        }
-
         [Fact]
         public void UpdateTopology_AddsUpdatesRemovesAndSortsDevices()
         {
@@ -57,15 +52,15 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
             topology.UpdateTopology(new[] { Device("a", 1, "Pump") }, false);
             var ioModel = topology.SlaveDevices.Single().IoModel;
 
-            Assert.Equal("T_Pump", Value(ioModel, Constants.ParameterStructureName));
-            Assert.Equal("Pump", Value(ioModel, Constants.ParameterVariableName));
+            Assert.Equal("T_Pump", Value(ioModel, Constants.ParameterStructureName + ioModel.Id));
+            Assert.Equal("Pump", Value(ioModel, Constants.ParameterVariableName + ioModel.Id));
 
             ioModel.SetEngineeringValue(Constants.ParameterVariableName + ioModel.Id, "MyPump");
             topology.UpdateTopology(new[] { Device("a", 1, "Valve") }, false);
 
-            Assert.Equal("T_Valve", Value(ioModel, Constants.ParameterStructureName));
-            Assert.Equal("MyPump", Value(ioModel, Constants.ParameterVariableName));
-            Assert.Equal("Valve", Value(ioModel, Constants.ParameterDefaultName));
+            Assert.Equal("T_Valve", Value(ioModel, Constants.ParameterStructureName + ioModel.Id));
+            Assert.Equal("MyPump", Value(ioModel, Constants.ParameterVariableName + ioModel.Id));
+            Assert.Equal("Valve", Value(ioModel, Constants.ParameterDefaultName + ioModel.Id));
         }
 
         [Fact]
@@ -111,7 +106,7 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
             Assert.Equal(topology.SlaveDevices.Single().DeviceInfo, device.DeviceInfo);
             Assert.Equal(controller.GetVariablesInfo(VariablePageType.Input), device.VariableEditorController.GetVariablesInfo(VariablePageType.Input));
             Assert.Equal("Out", device.VariableEditorController.GetVariablesInfo(VariablePageType.Output).Variables.Single().Name);
-            Assert.Equal("T_A", Value(device.IoModel, Constants.ParameterStructureName));
+            Assert.Equal("T_A", Value(device.IoModel, Constants.ParameterStructureName + device.IoModel.Id));
             Assert.False(loaded.IsDifferentFromCurrentTopology(new[] { Device("a", 1, "A") }));
         }
     }
