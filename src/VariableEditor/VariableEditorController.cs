@@ -83,7 +83,7 @@ namespace MELSALIO.FXM.VariableEditor
             {
                 PageType = page.PageType,
                 TotalSize = page.TotalSize,
-                Variables = page.Variables?.ToList()
+                Variables = page.Variables?.Select(variable => variable.Copy()).ToList()
             }).ToList();
         }
     }

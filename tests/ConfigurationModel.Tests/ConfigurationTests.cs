@@ -48,10 +48,10 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
             client.IpAddress = "192.168.0.10";
 
             var ethernetIo = settings.GetEthernetIoModel();
-            var fast = ethernetIo.GetGroup(CetControlParameterConstants.GroupTask).GroupAccess.CreateGroup("FAST");
-            fast.ParameterAccess.AddParameter(CetControlParameterConstants.PeriodTime + "FAST", nameof(StringOfflineParameter));
+            var fast = ethernetIo.GetGroup(CetControlParameterConstants.GroupTask).GroupAccess.CreateGroup("RÁPIDA");
+            fast.ParameterAccess.AddParameter(CetControlParameterConstants.PeriodTime + "RÁPIDA", nameof(StringOfflineParameter));
             var task = (EnumerationOfflineParameter)ethernetIo.GetActualParameter(CetControlParameterConstants.ParameterTask);
-            task.Entries = task.Entries.Append(new EnumerationEntry(1, new ResourceToken("FAST")) { Tag = "FAST" }).ToList();
+            task.Entries = task.Entries.Append(new EnumerationEntry(1, new ResourceToken("RÁPIDA")) { Tag = "RÁPIDA" }).ToList();
             ethernetIo.SetParameterValue(CetControlParameterConstants.ParameterTask, "1");
             ethernetIo.SetParameterValue(CetControlParameterConstants.PeriodTime, "20");
             settings.Apply();
@@ -77,8 +77,8 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
 
             var loadedEthernetIo = loadedSettings.GetEthernetIoModel();
             var loadedTask = (EnumerationOfflineParameter)loadedEthernetIo.GetActualParameter(CetControlParameterConstants.ParameterTask);
-            Assert.Equal(new[] { "MAST", "FAST" }, loadedTask.Entries.Select(entry => entry.Tag));
-            Assert.Equal("FAST", loadedTask.SelectedEntry.Tag);
+            Assert.Equal(new[] { "MAST", "RÁPIDA" }, loadedTask.Entries.Select(entry => entry.Tag));
+            Assert.Equal("RÁPIDA", loadedTask.SelectedEntry.Tag);
             Assert.Equal("20", ((StringOfflineParameter)loadedEthernetIo.GetActualParameter(CetControlParameterConstants.PeriodTime)).Value);
 
             Assert.Equal(new[] { "a", "b" }, loaded.TopologyConfiguration.SlaveDevices.Select(device => device.DeviceInfo.Id));

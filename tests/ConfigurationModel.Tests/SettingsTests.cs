@@ -39,7 +39,7 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
         }
 
         [Fact]
-        public void EthernetIo_ReachesTheParameterOfTheSelectedTask_AndAppliesDefaults()
+        public void EthernetIo_ReachesTheParameterOfTheSelectedTaskOrOfTheModel_AndAppliesDefaults()
         {
             var settings = NewModel().EipNetworkSettings;
             var ethernetIo = settings.GetEthernetIoModel();
@@ -50,6 +50,8 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
             Assert.Same(ethernetIo.GetParameter(CetControlParameterConstants.PeriodTime + "MAST"), period);
             Assert.Equal("10", ((StringOfflineParameter)period).Value);
             Assert.Same(ethernetIo.GetParameter(CetControlParameterConstants.ParameterTask), ethernetIo.GetActualParameter(CetControlParameterConstants.ParameterTask));
+            settings.SetParameterValue("ViewEthernetIo", Constants.BridgePriority, "4096");
+            Assert.Equal("4096", Value(ethernetIo, Constants.BridgePriority));
 
             ethernetIo.ApplyDefaultValue();
             Assert.Equal("", ((StringOfflineParameter)period).Value);

@@ -96,6 +96,9 @@ namespace MELSALIO.FXM.ConfigurationModel.Tests
             Assert.Equal(2, controller.GetVariablesInfo(VariablePageType.Input).Variables.Count);
             manager.Cancel();
             Assert.Single(controller.GetVariablesInfo(VariablePageType.Input).Variables);
+            controller.GetVariablesInfo(VariablePageType.Input).Variables.Single().Name = "Edited";
+            manager.Cancel();
+            Assert.Equal("Value", controller.GetVariablesInfo(VariablePageType.Input).Variables.Single().Name);
 
             controller.AddVariables(Page(VariablePageType.Output, "Out"));
             manager.Apply();

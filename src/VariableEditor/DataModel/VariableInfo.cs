@@ -22,6 +22,14 @@ namespace MELSALIO.FXM.VariableEditor.DataModel
 
         public int ArrayCount { get; set; }
 
+        /// <summary>
+        /// A copy of its own, so that pages do not share variables
+        /// </summary>
+        public VariableInfo Copy()
+        {
+            return (VariableInfo)MemberwiseClone();
+        }
+
         public override bool Equals(object obj)
         {
             var other = obj as VariableInfo;

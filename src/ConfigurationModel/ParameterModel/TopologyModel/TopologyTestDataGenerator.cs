@@ -147,8 +147,8 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.TopologyModel
                 Type = VarTypes.Byte
             };
             variableInfo.Name = "Item_" + variableInfo.Type;
-            variableInfo.Comment = GenerateComment(variableInfo);
             variableInfo.ArrayCount = 2;
+            variableInfo.Comment = GenerateComment(variableInfo);
             variablePage.Variables.Add(variableInfo);
 
             currentOffset += 8;
@@ -159,8 +159,8 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.TopologyModel
                 Type = VarTypes.Short
             };
             variableInfo.Name = "Item_" + variableInfo.Type;
-            variableInfo.Comment = GenerateComment(variableInfo);
             variableInfo.ArrayCount = 2;
+            variableInfo.Comment = GenerateComment(variableInfo);
             variablePage.Variables.Add(variableInfo);
 
             currentOffset += 8;

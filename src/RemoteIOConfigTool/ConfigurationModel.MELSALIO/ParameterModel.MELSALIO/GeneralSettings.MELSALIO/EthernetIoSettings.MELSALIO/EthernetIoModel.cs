@@ -85,10 +85,10 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.Etherne
 
             string tmpStringValue = FxmXmlSerializer.Serialize(tmpDataModel);
             char[] tmpCharArray = tmpStringValue.ToCharArray();
-            persistenceStream.WriteDataLength(tmpCharArray.Length);
+            persistenceStream.WriteDataLength(Encoding.UTF8.GetByteCount(tmpCharArray));
 
             byte[] tmpByteArray = Encoding.UTF8.GetBytes(tmpCharArray);
-            persistenceStream.Write(tmpByteArray, 0, tmpCharArray.Length);
+            persistenceStream.Write(tmpByteArray, 0, tmpByteArray.Length);
         }
 
 
@@ -156,7 +156,7 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings.Etherne
 
                 var selectedTaskGroup = GetSelectedTaskGroup(enumParameter);
 
-                parameter = selectedTaskGroup.ParameterAccess.GetParameter(parameterId + selectedTaskGroup.Id);
+                parameter = selectedTaskGroup.ParameterAccess.GetParameter(parameterId + selectedTaskGroup.Id) ?? WorkingCopy.ParameterAccess.GetParameter(parameterId);
             }
 
             return parameter;
