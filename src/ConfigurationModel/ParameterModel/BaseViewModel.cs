@@ -239,8 +239,7 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel
 
             foreach (IParameter itemParameter in tmpListParameters)
             {
-                ISerializableParameter tmpConvertItemParameter = ((ISerializableParameter) itemParameter);
-                byte[] tmpArrayParamValue = tmpConvertItemParameter.Serialize();
+                byte[] tmpArrayParamValue = ((ISerializableParameter) itemParameter).Serialize();
                 byte[] tmpArrayParamIdValue = System.Text.Encoding.Unicode.GetBytes(itemParameter.Id);
 
                 byte[] tmpArrayParamIdLength = BitConverter.GetBytes(tmpArrayParamIdValue.Length);

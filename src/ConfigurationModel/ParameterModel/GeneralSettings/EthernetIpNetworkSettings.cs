@@ -93,7 +93,7 @@ namespace MELSALIO.FXM.ConfigurationModel.ParameterModel.GeneralSettings
                         _ethernetIo.Load(persistenceStream, nextMetaInformation);
                         break;
                     case (MetaInformationId.SecurityStart):
-                        ((BaseViewModel)_security).Load(persistenceStream, nextMetaInformation);
+                        _security.Load(persistenceStream, nextMetaInformation);
                         break;
                     case (MetaInformationId.SnmpStart):
                         _snmp.Load(persistenceStream, nextMetaInformation);
